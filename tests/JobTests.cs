@@ -11,8 +11,6 @@ namespace QuateRo.Tests
     /// </summary>
     public class JobTests : Play
     {
-        static Button Button(string name) => Get<Button>(Game, name);
-
         [Fact]
         public void Start_opens_the_window_on_the_main_menu_with_play_selected()
         {
@@ -82,7 +80,8 @@ namespace QuateRo.Tests
             Tap(Keyboard.Key.W, 10);
             Frames(1);
             Assert.True(Body.GetLinearVelocity().Y < 0);
-            Assert.True(Pixels.Y < 600);
+            Frames(40);
+            Assert.True(Pixels.Y < 530);
             Press(Keyboard.Key.W);
             Frames(1);
             Assert.Equal(-7, Body.GetLinearVelocity().Y, 0.2f);
@@ -109,6 +108,7 @@ namespace QuateRo.Tests
         public void Rope_holds_the_climber_swings_and_lets_go_on_a_jump()
         {
             StartPlaying(1880);
+            Release(Keyboard.Key.W);
             PlaceAt(2000, 530);
             Frames(2);
             Assert.Equal(1998, Pixels.X, 1.0);

@@ -13,7 +13,7 @@ namespace QuateRo.Tests
     /// <summary>
     /// One Game for the whole run, its frames stepped as Game.Run steps them and its keys sent to
     /// the handlers the window's events reach. Each test class derives from it, so every test ends
-    /// with no key held, on the main menu and the music paused.
+    /// with no key held, on the main menu, the music paused and the rope hanging straight.
     /// </summary>
     public abstract class Play : IDisposable
     {
@@ -22,9 +22,12 @@ namespace QuateRo.Tests
         internal static readonly RenderWindow Window = Get<RenderWindow>(Game, "window");
         static readonly Keyboard.Key[] keys = Enum.GetValues<Keyboard.Key>();
 
+        static readonly IntRect hangingHandle;
+
         static Play()
         {
             Call(Game, "Initialize");
+            hangingHandle = Rope.ropeHandleCollider;
         }
 
         internal static object Call(object target, string method, params object[] args) => target.GetType().GetMethod(method, Any).Invoke(target, args);
@@ -33,6 +36,7 @@ namespace QuateRo.Tests
         internal static Vector2 Pixels => Body.Position * Game.worldScale;
         internal static int SpriteRow => Game.player.animatedSprite.TextureRect.Top / Game.player.animatedSprite.TextureRect.Height;
         internal static StiffRope Rope => Map.stiffRopes[0];
+        internal static Button Button(string name) => Get<Button>(Game, name);
 
         internal static void Frames(int count)
         {
@@ -97,6 +101,8 @@ namespace QuateRo.Tests
             Tap(Keyboard.Key.A, 0);
             Game.m_currentGameState = GameState.MainMenu;
             AssetManager.Music["music"].Pause();
+            Rope.rotation = 0;
+            Rope.ropeHandleCollider = hangingHandle;
         }
     }
 }
