@@ -37,8 +37,8 @@ namespace QuateRo
         /// </summary>
         private Vector2 gravity = new Vector2(0.0f, 10.0f);
         /// <summary>
-        /// Each frame advances the world by this fixed step whatever deltaTime was, so physics
-        /// speed follows the frame rate.
+        /// Each frame advances the world by this fixed step whatever deltaTime was, so the window
+        /// holds the frame rate at 60 to keep physics at real-time speed.
         /// </summary>
         float timeStep = 1.0f / 60.0f;
         int velocityIterations = 10;
@@ -69,6 +69,7 @@ namespace QuateRo
         {
             window = new RenderWindow(mode, TITLE);
             window.SetMouseCursorVisible(false);
+            window.SetFramerateLimit(60);
             // Without this handler the close button does nothing. It fires from DispatchEvents,
             // and Run's loop ends once IsOpen turns false.
             window.Closed += (sender, args) => window.Close();

@@ -28,6 +28,7 @@ namespace SFML
         [DllImport(Graphics)] internal static extern bool sfRenderWindow_pollEvent(IntPtr window, out Event e);
         [DllImport(Graphics)] internal static extern Vector2u sfRenderWindow_getSize(IntPtr window);
         [DllImport(Graphics)] internal static extern void sfRenderWindow_setMouseCursorVisible(IntPtr window, bool show);
+        [DllImport(Graphics)] internal static extern void sfRenderWindow_setFramerateLimit(IntPtr window, uint limit);
         [DllImport(Graphics)] internal static extern void sfRenderWindow_clear(IntPtr window, Color color);
         [DllImport(Graphics)] internal static extern void sfRenderWindow_setView(IntPtr window, IntPtr view);
         [DllImport(Graphics)] internal static extern void sfRenderWindow_display(IntPtr window);
@@ -302,6 +303,7 @@ namespace SFML.Graphics
         public Vector2u Size => CSFML.sfRenderWindow_getSize(cPointer);
         public void Close() => CSFML.sfRenderWindow_close(cPointer);
         public void SetMouseCursorVisible(bool show) => CSFML.sfRenderWindow_setMouseCursorVisible(cPointer, show);
+        public void SetFramerateLimit(uint limit) => CSFML.sfRenderWindow_setFramerateLimit(cPointer, limit);
         public void Clear(Color color) => CSFML.sfRenderWindow_clear(cPointer, color);
         public void Display() => CSFML.sfRenderWindow_display(cPointer);
         public void Draw(Sprite sprite) => CSFML.sfRenderWindow_drawSprite(cPointer, sprite.Native(), IntPtr.Zero);

@@ -55,7 +55,10 @@ namespace QuateRo.Tests
         {
             StartPlaying(200);
             Press(Keyboard.Key.D);
+            // Each frame steps physics by 1/60 s, so thirty frames must take half a second.
+            var clock = System.Diagnostics.Stopwatch.StartNew();
             Frames(30);
+            Assert.True(clock.Elapsed.TotalSeconds > 0.45);
             Assert.InRange(Body.GetLinearVelocity().X, 1.9f, 2.1f);
             Assert.True(Pixels.X > 220);
             Assert.Equal((int)AnimationType.RunRight, SpriteRow);
