@@ -49,7 +49,7 @@ namespace QuateRo
         /// </summary>
         private readonly int[] animationTypeFramesCount = new int[] { 8, 8, 8, 8 };
 
-        private AnimationType currentAnimation = 0;
+        private AnimationType currentAnimation = AnimationType.IdleRight;
 
         /// <summary>
         /// Extra pixels hanging below the sprite so the collision rectangle reaches the floor it
@@ -330,7 +330,7 @@ namespace QuateRo
 
             // Collision rectangle is the sprite bounds centred on its position, 5 px taller to
             // reach the ground below.
-            collisionRect = new IntRect(new Vector2i((int)animatedSprite.Position.X - (int)bounds.Width / 2, (int)animatedSprite.Position.Y - (int)bounds.Height / 2), new Vector2i((int)bounds.Width, (int)bounds.Height + 5));
+            collisionRect = new IntRect(new Vector2i((int)animatedSprite.Position.X - (int)bounds.Width / 2, (int)animatedSprite.Position.Y - (int)bounds.Height / 2), new Vector2i((int)bounds.Width, (int)bounds.Height + playerGroundCollisionOverlap));
 
             foreach (IntRect rect in Map.groundRects)
             {
