@@ -145,7 +145,7 @@ namespace QuateRo
                         groundBox = new PolygonShape();
                         // SetAsBox takes half-extents, so the plain width is half the doubled
                         // width. A 32 px wide object becomes a 1 m half-width, 2 m in total.
-                        groundBox.SetAsBox(((float)obj2.width / Game.worldScale), ((float)obj2.height / Game.worldScale));
+                        groundBox.SetAsBox((obj2.width / Game.worldScale), (obj2.height / Game.worldScale));
                         prevBody = groundBody;
                         groundFixtureDef = new Box2D.NetStandard.Dynamics.Fixtures.FixtureDef();
                         groundFixtureDef.shape = groundBox;
