@@ -129,23 +129,23 @@ namespace QuateRo
 
         private void InitCollider()
         {
-            foreach (var obj in objectLayers)
+            foreach (var layer in objectLayers)
             {
-                foreach (var obj2 in obj.objects)
+                foreach (var obj in layer.objects)
                 {
                     // "wall" gets a body only and never joins groundRects.
-                    if (obj2.type == "wall" || obj2.type == "ground" || obj2.type == "StoneGround" || obj2.type == "PlatformGround" )
+                    if (obj.type == "wall" || obj.type == "ground" || obj.type == "StoneGround" || obj.type == "PlatformGround" )
                     {
                         groundBodyDef = new Box2D.NetStandard.Dynamics.Bodies.BodyDef();
                         // Box2D places a box by its center. The doubled left edge plus half the
                         // doubled width is x*2 + width, so x 10 and width 32 give 52 px, or 1.625
                         // m.
-                        groundBodyDef.position = new System.Numerics.Vector2((obj2.x*2 + obj2.width) / Game.worldScale, (obj2.y*2 + obj2.height) / Game.worldScale);
+                        groundBodyDef.position = new System.Numerics.Vector2((obj.x*2 + obj.width) / Game.worldScale, (obj.y*2 + obj.height) / Game.worldScale);
                         groundBody = Game.world.CreateBody(groundBodyDef);
                         groundBox = new PolygonShape();
                         // SetAsBox takes half-extents, so the plain width is half the doubled
                         // width. A 32 px wide object becomes a 1 m half-width, 2 m in total.
-                        groundBox.SetAsBox((obj2.width / Game.worldScale), (obj2.height / Game.worldScale));
+                        groundBox.SetAsBox((obj.width / Game.worldScale), (obj.height / Game.worldScale));
                         prevBody = groundBody;
                         groundFixtureDef = new Box2D.NetStandard.Dynamics.Fixtures.FixtureDef();
                         groundFixtureDef.shape = groundBox;
@@ -155,21 +155,21 @@ namespace QuateRo
                     }
                     // x and y are cast to int before doubling, so 10.7 becomes 20 here while the
                     // body uses 21.4.
-                    if(obj2.type == "ground" || obj2.type == "StoneGround" || obj2.type == "PlatformGround")                 
-                        groundRects.Add(new IntRect(new Vector2i((int)obj2.x * 2, (int)obj2.y * 2), new Vector2i((int)obj2.width * 2, (int)obj2.height * 2)));
+                    if(obj.type == "ground" || obj.type == "StoneGround" || obj.type == "PlatformGround")                 
+                        groundRects.Add(new IntRect(new Vector2i((int)obj.x * 2, (int)obj.y * 2), new Vector2i((int)obj.width * 2, (int)obj.height * 2)));
                     // Plain "ground" is left out of this list.
-                    if (obj2.type == "StoneGround" || obj2.type == "PlatformGround")
-                        NoIceGroundRects.Add(new IntRect(new Vector2i((int)obj2.x * 2, (int)obj2.y * 2), new Vector2i((int)obj2.width * 2, (int)obj2.height * 2)));
-                    if(obj2.type == "spike")
-                        spikeRects.Add(new IntRect(new Vector2i((int)obj2.x * 2, (int)obj2.y * 2), new Vector2i((int)obj2.width * 2, (int)obj2.height * 2)));
+                    if (obj.type == "StoneGround" || obj.type == "PlatformGround")
+                        NoIceGroundRects.Add(new IntRect(new Vector2i((int)obj.x * 2, (int)obj.y * 2), new Vector2i((int)obj.width * 2, (int)obj.height * 2)));
+                    if(obj.type == "spike")
+                        spikeRects.Add(new IntRect(new Vector2i((int)obj.x * 2, (int)obj.y * 2), new Vector2i((int)obj.width * 2, (int)obj.height * 2)));
                     // Respawn points keep fractional coordinates, and only the object's top-left
                     // corner is kept.
-                    if(obj2.type == "respawn")
-                        respawnPoints.Add(new Vector2f(obj2.x * 2, obj2.y * 2));
-                    if(obj2.type == "finish")
-                        finishRect = new IntRect(new Vector2i((int)obj2.x * 2, (int)obj2.y * 2), new Vector2i((int)obj2.width * 2, (int)obj2.height * 2));
-                    if(obj2.type == "rope")
-                        stiffRopes.Add(new StiffRope (new Vector2f(obj2.x * 2, obj2.y * 2)));
+                    if(obj.type == "respawn")
+                        respawnPoints.Add(new Vector2f(obj.x * 2, obj.y * 2));
+                    if(obj.type == "finish")
+                        finishRect = new IntRect(new Vector2i((int)obj.x * 2, (int)obj.y * 2), new Vector2i((int)obj.width * 2, (int)obj.height * 2));
+                    if(obj.type == "rope")
+                        stiffRopes.Add(new StiffRope (new Vector2f(obj.x * 2, obj.y * 2)));
                 }
             }
         }
