@@ -393,27 +393,27 @@ namespace QuateRo
 
         private void Respawn()
         {
-            Vector2f closestPointToRight = new Vector2f(0, 0);
+            Vector2f closestPointToLeft = new Vector2f(0, 0);
 
             // Picks the checkpoint with the largest X still left of the player; if none, the
             // origin point (0, 0) is used.
             foreach (Vector2f point in Map.respawnPoints)
             {
-                if (point.X > closestPointToRight.X && point.X < (playerBody.Position.X * Game.worldScale))
+                if (point.X > closestPointToLeft.X && point.X < (playerBody.Position.X * Game.worldScale))
                 {
-                    closestPointToRight = point;
+                    closestPointToLeft = point;
                 }
             }
 
-            playerBody.SetTransform(new System.Numerics.Vector2(closestPointToRight.X / Game.worldScale, closestPointToRight.Y / Game.worldScale), 0);
+            playerBody.SetTransform(new System.Numerics.Vector2(closestPointToLeft.X / Game.worldScale, closestPointToLeft.Y / Game.worldScale), 0);
             playerBody.SetLinearVelocity(new System.Numerics.Vector2(0, 0));
 
             // Near the level start the view is held at a fixed centre instead of following the
             // checkpoint.
-            if (closestPointToRight.X < 100)
+            if (closestPointToLeft.X < 100)
                 Game.view.Center = new Vector2f(600, 400);
             else
-                Game.view.Center = new Vector2f(closestPointToRight.X, 400);
+                Game.view.Center = new Vector2f(closestPointToLeft.X, 400);
 
             // Ropes are reset to hanging straight, with handle colliders rebuilt as in the
             // StiffRope constructor.
